@@ -39,7 +39,7 @@ namespace Zero.Android.RadioUi.Tests
         }
 
         [Fact]
-        public void ConnectTurnsBluetoothOnAndPicksHc06AndDisconnectReadsConnect()
+        public void ConnectTurnsBluetoothOnAndPicksHc06AndKeysAfterDisconnectSendNothing()
         {
             var headset = new BluetoothDevice("Headset");
             adapter.BondedDevices.Add(headset);
@@ -50,6 +50,35 @@ namespace Zero.Android.RadioUi.Tests
             Assert.Equal(new byte[] { 5, 19 }, hc06.Received);
             Assert.Empty(headset.Received);
             Assert.Equal("Connect", Tap(Resource.Id.btnConnect).Text);
+            Tap(Resource.Id.btnSix);
+            Assert.Equal(new byte[] { 5, 19 }, hc06.Received);
+            Assert.Equal("Disconnect", Tap(Resource.Id.btnConnect).Text);
+            Tap(Resource.Id.btnSeven);
+            Assert.Equal(new byte[] { 5, 19, 7, 19 }, hc06.Received);
+        }
+
+        [Fact]
+        public void PauseAndResumeKeepKeysReachingHc06()
+        {
+            Tap(Resource.Id.btnConnect);
+            Tap(Resource.Id.btnOne);
+            activity.PerformPause();
+            activity.PerformResume();
+            Tap(Resource.Id.btnTwo);
+            Assert.Equal(new byte[] { 1, 19, 2, 19 }, hc06.Received);
+            Assert.Equal("Disconnect", activity.FindViewById<Button>(Resource.Id.btnConnect).Text);
+        }
+
+        [Fact]
+        public void ResumeWithBluetoothOffShowsConnectAndKeysSendNothing()
+        {
+            Tap(Resource.Id.btnConnect);
+            activity.PerformPause();
+            adapter.IsEnabled = false;
+            activity.PerformResume();
+            Assert.Equal("Connect", activity.FindViewById<Button>(Resource.Id.btnConnect).Text);
+            Tap(Resource.Id.btnThree);
+            Assert.Empty(hc06.Received);
         }
 
         [Fact]

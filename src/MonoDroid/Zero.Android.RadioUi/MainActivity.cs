@@ -103,6 +103,7 @@ namespace Zero.Android.RadioUi
         {
             if (socket != null)
             {
+                socket.Close();
             }
             base.OnPause();
         }
@@ -110,9 +111,16 @@ namespace Zero.Android.RadioUi
         {
             try
             {
+                if (socket != null)
+                {
+                    var uuid = UUID.FromString("00001101-0000-1000-8000-00805F9B34FB");
+                    socket = device.CreateRfcommSocketToServiceRecord(uuid);
+                    socket.Connect();
+                }
             }
             catch (Exception)
             {
+                socket = null;
                 var btnConnect = FindViewById<Button>(Resource.Id.btnConnect);
                 btnConnect.Text = "Connect";
             }
@@ -124,6 +132,7 @@ namespace Zero.Android.RadioUi
             if (button.Text == "Disconnect")
             {
                 socket.Close();
+                socket = null;
                 button.Text = "Connect";
             }
             else
