@@ -47,6 +47,7 @@ namespace Android.App
         {
             var resource = GetType().Assembly.GetTypes().First(type => type.Name == "Resource");
             var layout = resource.GetNestedType("Layout").GetFields().First(field => (int)field.GetValue(null) == layoutResID).Name;
+            var ids = resource.GetNestedType("Id");
             var folder = Path.Combine(AppContext.BaseDirectory, "Resources");
             var strings = XDocument.Load(Path.Combine(folder, "values", "Strings.xml")).Root.Elements("string");
             foreach (var element in XDocument.Load(Path.Combine(folder, "layout", layout + ".axml")).Descendants())
@@ -66,7 +67,7 @@ namespace Android.App
                 {
                     textView.Text = text;
                 }
-                views[(int)resource.GetNestedType("Id").GetField(id.Substring("@+id/".Length)).GetValue(null)] = view;
+                views[(int)ids.GetField(id.Substring("@+id/".Length)).GetValue(null)] = view;
             }
         }
 
