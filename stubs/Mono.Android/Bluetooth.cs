@@ -35,6 +35,9 @@ namespace Android.Bluetooth
 
         public List<byte> Received { get; } = new List<byte>();
 
+        // Switched off or out of range, the device refuses a link.
+        public bool InRange { get; set; } = true;
+
         public BluetoothSocket CreateRfcommSocketToServiceRecord(UUID uuid) => new BluetoothSocket(this, uuid);
     }
 
@@ -61,7 +64,7 @@ namespace Android.Bluetooth
             {
                 throw new IOException("socket closed");
             }
-            if (!BluetoothAdapter.DefaultAdapter.IsEnabled || !uuid.Equals(serialPort))
+            if (!BluetoothAdapter.DefaultAdapter.IsEnabled || !device.InRange || !uuid.Equals(serialPort))
             {
                 throw new IOException("read failed, socket might closed or timeout");
             }

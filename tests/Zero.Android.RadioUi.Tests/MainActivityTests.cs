@@ -58,6 +58,22 @@ namespace Zero.Android.RadioUi.Tests
         }
 
         [Fact]
+        public void ConnectWithNoHc06OrHc06OutOfRangeShowsConnectAndKeysSendNothing()
+        {
+            adapter.BondedDevices.Clear();
+            Assert.Equal("Connect", Tap(Resource.Id.btnConnect).Text);
+            adapter.BondedDevices.Add(hc06);
+            hc06.InRange = false;
+            Assert.Equal("Connect", Tap(Resource.Id.btnConnect).Text);
+            Tap(Resource.Id.btnOne);
+            Assert.Empty(hc06.Received);
+            hc06.InRange = true;
+            Assert.Equal("Disconnect", Tap(Resource.Id.btnConnect).Text);
+            Tap(Resource.Id.btnTwo);
+            Assert.Equal(new byte[] { 2, 19 }, hc06.Received);
+        }
+
+        [Fact]
         public void PauseAndResumeKeepKeysReachingHc06()
         {
             Tap(Resource.Id.btnConnect);

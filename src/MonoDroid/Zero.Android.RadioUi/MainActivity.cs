@@ -150,6 +150,8 @@ namespace Zero.Android.RadioUi
                         if (dev.Name == "HC-06") device = dev;
                     }
                 }
+                if (device == null)
+                    return;
                 if (socket == null)
                 {
                     var uuid = UUID.FromString("00001101-0000-1000-8000-00805F9B34FB");
@@ -162,9 +164,9 @@ namespace Zero.Android.RadioUi
                     socket.Connect();
                     button.Text = "Disconnect";
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    throw ex;
+                    socket = null;
                 }
                 
             }
