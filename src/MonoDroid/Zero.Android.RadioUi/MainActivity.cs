@@ -224,8 +224,7 @@ namespace Zero.Android.RadioUi
         }
         private void SendCommand(byte command)
         {
-            byte[] buffer;
-            buffer = new byte[] { command, 19 };
+            var buffer = new byte[] { command, 19 };
             socket.OutputStream.Write(buffer, 0, buffer.Length);
 
         }
